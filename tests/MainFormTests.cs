@@ -40,7 +40,7 @@ namespace Sitegen.Tests
 
         static Control Page(Form form, string title) { return All(form).OfType<Label>().Single(l => l.Text == title).Parent; }
 
-        // Each field is stacked just above its caption, so it follows the caption in Controls.
+        // Each field is added just before its caption, so it sits one index below it in Controls.
         static TextBox Field(Form form, string caption)
         {
             var label = All(form).OfType<Label>().Single(l => l.Text == caption.ToUpper());
