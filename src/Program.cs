@@ -170,7 +170,7 @@ namespace Sitegen
                 b.FlatAppearance.BorderColor = Color.FromArgb(60, 68, 82);
                 // Saves immediately, because choosing a theme changes no text box and so raises no
                 // TextChanged.
-                b.Click += delegate { theme = (string)((Button)b).Tag; PaintChips(row); SaveProject(); };
+                b.Click += delegate { theme = (string)b.Tag; PaintChips(row); SaveProject(); };
                 row.Controls.Add(b);
             }
             return row;
